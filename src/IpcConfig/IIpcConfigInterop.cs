@@ -1,0 +1,7 @@
+namespace Google.Play.Games.Service.MibeRa.IpcConfig
+{
+    public interface IIpcConfigInterop
+    {
+        void UseBasicThreadPoolForIpc(bool useBasicThreadPoolForIpc);
+    }
+}

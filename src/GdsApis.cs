@@ -1,5 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace Google.Play.Games.Service.MibeRa
 {
@@ -41,6 +43,11 @@ namespace Google.Play.Games.Service.MibeRa
         object Send(
             Action<TResponse> onSuccess,
             OnErrorCallback onError);
+    }
+
+    public interface IGdsRequestDispatcher<TResponse>
+    {
+        Task<TResponse> SendRequestAsync(CancellationToken cancellationToken);
     }
 
     public interface IGdsInterop

@@ -8,11 +8,6 @@ using Hpe.Scoping;
 using Hpe.Scoping.BssStages;
 using PcId;
 
-public interface IGdsDebugWindowModule
-{
-    void Show();
-}
-
 public class GdsDebugWindowModule(
     IGdsCoreModule gdsCoreModule,
     IGdsPcIdModule gdsPcIdModule,

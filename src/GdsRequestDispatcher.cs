@@ -17,7 +17,7 @@ namespace Google.Play.Games.Service.MibeRa
     /// out to every caller of SendRequestAsync. After the first outcome, adding is closed and later
     /// outcomes are ignored.
     /// </summary>
-    public sealed class GdsRequestDispatcher<TResponse> : IDisposable
+    public sealed class GdsRequestDispatcher<TResponse> : IGdsRequestDispatcher<TResponse>, IDisposable
     {
         private static readonly Logger _log = Logger.ForEnclosingType();
 

@@ -4,22 +4,6 @@ using System.Threading.Tasks;
 
 namespace Google.Play.Games.Service.MibeRa.GameSession
 {
-    public interface IGdsGameSessionController
-    {
-        Task SetDefaultAccountAsync(String accountId, CancellationToken cancellationToken);
-
-        Task<String> PrepareLaunchAsync(String accountId, String packageName, CancellationToken cancellationToken);
-
-        /// <summary>
-        /// The package parameters may be null.
-        /// </summary>
-        Task<PrepareLaunchV2Result> PrepareLaunchV2Async(
-            String accountId,
-            String packageName,
-            PmiPackageParameters? pmiPackageParameters,
-            CancellationToken cancellationToken);
-    }
-
     public interface IGdsGameSessionInterop
     {
         void SetDefaultAccount(

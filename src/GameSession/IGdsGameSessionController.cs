@@ -10,6 +10,9 @@ namespace Google.Play.Games.Service.MibeRa.GameSession
 
         Task<string> PrepareLaunchAsync(string accountId, string packageName, CancellationToken cancellationToken);
 
+        /// <summary>
+        /// The package parameters may be null.
+        /// </summary>
         Task<PrepareLaunchV2Result> PrepareLaunchV2Async(
             string accountId, 
             string packageName,

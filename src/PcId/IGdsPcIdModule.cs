@@ -1,10 +1,8 @@
 using Google.Hpe.Scoping;
 using Google.Hpe.Utils;
-using Google.Hpe.Utils.Threading;
 using Google.Hpe.Utils.Timing;
 using Google.Play.Games.Logging;
 using Google.Play.Games.Observables;
-using Google.Play.Games.Utils.Monads;
 using System;
 using System.Threading.Tasks;
 

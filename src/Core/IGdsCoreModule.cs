@@ -1,5 +1,7 @@
 using Google.Hpe.Scoping;
 using Google.Hpe.Utils.Timing;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace Google.Play.Games.Service.MibeRa.Core
 {
@@ -9,5 +11,10 @@ namespace Google.Play.Games.Service.MibeRa.Core
         /// The health monitor is exposed as a scoped value.
         /// </summary>
         Scoped<GdsHealthMonitor> HealthMonitor { get; }
+
+        /// <summary>
+        /// Completes once the daemon has accepted the service's policies.
+        /// </summary>
+        Task AcceptGpgPoliciesAsync(CancellationToken cancellationToken);
     }
 }

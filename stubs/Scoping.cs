@@ -22,7 +22,7 @@ namespace Google.Hpe.Scoping
 
         public Task WaitForActivationAsync() => _value.Task;
 
-        internal Task<T> ValueAsync => _value.Task;
+        public Task<T> GetValueAsync() => _value.Task;
 
         public void Activate(T value) => _value.TrySetResult(value);
     }
@@ -65,7 +65,7 @@ namespace Google.Hpe.Scoping
         public async Task AsyncCall(Func<T, CancellationToken, Task> call)
         {
             await Task.Yield();
-            var value = await _scope.ValueAsync.WaitAsync(_cancellationToken);
+            var value = await _scope.GetValueAsync().WaitAsync(_cancellationToken);
             await call(value, _cancellationToken);
         }
 
@@ -76,8 +76,8 @@ namespace Google.Hpe.Scoping
 
         private T WaitForValue()
         {
-            _scope.ValueAsync.Wait(_cancellationToken);
-            return _scope.ValueAsync.Result;
+            _scope.GetValueAsync().Wait(_cancellationToken);
+            return _scope.GetValueAsync().Result;
         }
     }
 

@@ -1,23 +1,14 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Google.Hpe.Scoping;
 using Google.Hpe.Utils.Timing;
 using Google.Play.Games.Service.Identity.Api;
-using Google.Play.Games.Service.MibeRa.IpcConfig;
 using Xunit;
 
 namespace Google.Play.Games.Service.MibeRa.Tests
 {
     public class RequestDispatcherTests
     {
-        private sealed class IpcConfigModule : IGdsIpcConfigModule
-        {
-            public readonly Scoped<bool> Configured = new Scoped<bool>();
-
-            public IScope IpcConfigured => Configured;
-        }
-
         /// <summary>
         /// Keeps the callbacks of its one request so that the test answers it.
         /// </summary>
@@ -36,22 +27,13 @@ namespace Google.Play.Games.Service.MibeRa.Tests
             }
         }
 
-        private static GdsRequestDispatcherFactory Factory(bool ipcConfigured = true)
-        {
-            var ipcConfigModule = new IpcConfigModule();
-            if (ipcConfigured)
-            {
-                ipcConfigModule.Configured.Activate(true);
-            }
-            return new GdsRequestDispatcherFactory(new Delayer(), ipcConfigModule);
-        }
-
         [Fact]
         public async Task OneResultReachesEveryCallerAndLaterOutcomesAreIgnored()
         {
             var sender = new Sender();
             var finished = 0;
-            var dispatcher = Factory().Create(sender, TimeSpan.FromSeconds(30), "r1", _ => finished++);
+            var dispatcher = TestHost.ConfiguredDispatcherFactory()
+                .Create(sender, TimeSpan.FromSeconds(30), "r1", _ => finished++);
 
             var first = dispatcher.SendRequestAsync(CancellationToken.None);
             var second = dispatcher.SendRequestAsync(CancellationToken.None);
@@ -69,7 +51,7 @@ namespace Google.Play.Games.Service.MibeRa.Tests
         public async Task ErrorReachesEveryCallerAsTheExceptionOfTheDelegate()
         {
             var sender = new Sender();
-            var dispatcher = Factory().Create(sender, TimeSpan.FromSeconds(30));
+            var dispatcher = TestHost.ConfiguredDispatcherFactory().Create(sender, TimeSpan.FromSeconds(30));
             var first = dispatcher.SendRequestAsync(CancellationToken.None);
             var second = dispatcher.SendRequestAsync(CancellationToken.None);
             sender.OnError(12, "broken");
@@ -79,7 +61,8 @@ namespace Google.Play.Games.Service.MibeRa.Tests
             Assert.Same(error, await Assert.ThrowsAsync<GdsException>(() => second));
 
             var identitySender = new Sender();
-            var identityDispatcher = Factory().Create(identitySender, TimeSpan.FromSeconds(30), null, null,
+            var identityDispatcher = TestHost.ConfiguredDispatcherFactory().Create(
+                identitySender, TimeSpan.FromSeconds(30), null, null,
                 (code, message) => new IdentityException(code, message));
             var identityRequest = identityDispatcher.SendRequestAsync(CancellationToken.None);
             identitySender.OnError(1000, "empty");
@@ -89,7 +72,7 @@ namespace Google.Play.Games.Service.MibeRa.Tests
         [Fact]
         public async Task NoAnswerBeforeTheTimeoutIsCancellation()
         {
-            var dispatcher = Factory().Create(new Sender(), TimeSpan.FromMilliseconds(50));
+            var dispatcher = TestHost.ConfiguredDispatcherFactory().Create(new Sender(), TimeSpan.FromMilliseconds(50));
 
             await Assert.ThrowsAnyAsync<OperationCanceledException>(
                 () => dispatcher.SendRequestAsync(CancellationToken.None));

@@ -82,7 +82,7 @@ namespace Google.Hpe.Scoping
     }
 
     /// <summary>
-    /// Tracks a module's background work and logs what fails.
+    /// Logs the failures of a module's background work.
     /// </summary>
     public sealed class BackgroundOperations
     {

@@ -171,21 +171,19 @@ void *GetAccessToken(const char *account_id, const char **scopes, int scopes_cou
 
 unsigned char RemoveAccount(const char *account_id, done_cb on_success, error_cb on_error)
 {
-    const char *message;
-    int code = check_account(account_id, &message);
-    if (code == 0) {
-        pthread_mutex_lock(&state_lock);
-        int index = find_account_locked(account_id);
-        if (index >= 0) {
-            if (strcmp(default_account, account_id) == 0) default_account[0] = '\0';
-            memmove(&accounts[index], &accounts[index + 1], (size_t)(--account_count - index) * sizeof(account_t));
-        } else {
-            code = UNKNOWN_ACCOUNT;
-        }
-        pthread_mutex_unlock(&state_lock);
+    if (empty(account_id)) {
+        on_error(INVALID_ARGUMENT, "account id is missing");
+        return 0;
     }
-    if (code != 0) {
-        on_error(code, code == UNKNOWN_ACCOUNT ? "unknown account" : message);
+    pthread_mutex_lock(&state_lock);
+    int index = find_account_locked(account_id);
+    if (index >= 0) {
+        if (strcmp(default_account, account_id) == 0) default_account[0] = '\0';
+        memmove(&accounts[index], &accounts[index + 1], (size_t)(--account_count - index) * sizeof(account_t));
+    }
+    pthread_mutex_unlock(&state_lock);
+    if (index < 0) {
+        on_error(UNKNOWN_ACCOUNT, "unknown account");
         return 0;
     }
     on_success();
@@ -222,8 +220,11 @@ void *AddExternalAccount(const char *refresh_token, text_cb on_success, error_cb
     char account_id[MAX_TEXT];
     snprintf(account_id, sizeof account_id, "ext-%016llx", (unsigned long long)hash(0, refresh_token));
     pthread_mutex_lock(&state_lock);
-    int full = find_account_locked(account_id) < 0 && account_count == MAX_ITEMS;
-    if (!full && find_account_locked(account_id) < 0) add_account_locked(account_id, "");
+    int full = 0;
+    if (find_account_locked(account_id) < 0) {
+        full = account_count == MAX_ITEMS;
+        add_account_locked(account_id, "");
+    }
     pthread_mutex_unlock(&state_lock);
     if (full) on_error(INVALID_ARGUMENT, "no room for another account");
     else on_success(account_id);
@@ -269,15 +270,15 @@ void *GetDeviceId(text_cb on_success, error_cb on_error)
 
 void SetEmulatorId(const char *account_id, uint64_t android_id, done_cb on_success, error_cb on_error)
 {
-    const char *message;
-    int code = check_account(account_id, &message);
-    if (code == 0) {
-        pthread_mutex_lock(&state_lock);
-        int index = find_account_locked(account_id);
-        if (index >= 0) accounts[index].android_id = android_id;
-        pthread_mutex_unlock(&state_lock);
+    if (empty(account_id)) {
+        on_error(INVALID_ARGUMENT, "account id is missing");
+        return;
     }
-    if (code != 0) on_error(code, message);
+    pthread_mutex_lock(&state_lock);
+    int index = find_account_locked(account_id);
+    if (index >= 0) accounts[index].android_id = android_id;
+    pthread_mutex_unlock(&state_lock);
+    if (index < 0) on_error(UNKNOWN_ACCOUNT, "unknown account");
     else on_success();
 }
 

@@ -40,6 +40,11 @@ namespace Google.Play.Games.Service.MibeRa
         /// </summary>
         private AtomicBoolean _isHandleReleased;
         /// <summary>
+        /// Claimed by the first of success, error or timeout, so only one outcome completes the
+        /// awaiters and runs the finish callback, even when they fire on different threads.
+        /// </summary>
+        private AtomicBoolean _isOutcomeClaimed;
+        /// <summary>
         /// Read and written only under _sendRequestLock, so concurrent SendRequestAsync calls send
         /// the request only once.
         /// </summary>
@@ -166,7 +171,7 @@ namespace Google.Play.Games.Service.MibeRa
         private void OnRequestError(int errorCode, string message)
         {
             // First outcome wins; a late error after success or timeout is dropped.
-            if (_awaiters.IsAddingCompleted)
+            if (!_isOutcomeClaimed.CompareAndSet(false, true))
             {
                 return;
             }
@@ -177,7 +182,7 @@ namespace Google.Play.Games.Service.MibeRa
         
         private void OnRequestTimeout()
         {
-            if (_awaiters.IsAddingCompleted)
+            if (!_isOutcomeClaimed.CompareAndSet(false, true))
             {
                 return;
             }
@@ -194,7 +199,7 @@ namespace Google.Play.Games.Service.MibeRa
         /// </summary>
         private void OnRequestCompleted(TResponse result)
         {
-            if (_awaiters.IsAddingCompleted)
+            if (!_isOutcomeClaimed.CompareAndSet(false, true))
             {
                 return;
             }

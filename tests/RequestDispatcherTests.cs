@@ -45,6 +45,18 @@ namespace Google.Play.Games.Service.MibeRa.Tests
             Assert.Equal(42, await second);
             Assert.Equal(1, sender.SendCount);
             Assert.Equal(1, finished);
+
+            // An error that arrives while the success is still completing loses.
+            var racing = new Sender();
+            var racingFinished = 0;
+            var racingDispatcher = TestHost.ConfiguredDispatcherFactory().Create(
+                racing, TimeSpan.FromSeconds(30), "r2",
+                _ => { if (++racingFinished == 1) racing.OnError(7, "same moment"); });
+            var racingRequest = racingDispatcher.SendRequestAsync(CancellationToken.None);
+            racing.OnSuccess(42);
+
+            Assert.Equal(42, await racingRequest);
+            Assert.Equal(1, racingFinished);
         }
 
         [Fact]

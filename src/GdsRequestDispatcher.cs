@@ -14,8 +14,8 @@ namespace Google.Play.Games.Service.MibeRa
 {
     /// <summary>
     /// Sends one native request at most once and fans its single outcome (result, error or timeout)
-    /// out to every caller of SendRequestAsync. After the first outcome, adding is closed and later
-    /// outcomes are ignored.
+    /// out to every caller of SendRequestAsync. The first outcome claims the request, so later
+    /// outcomes are ignored; adding is then closed.
     /// </summary>
     public sealed class GdsRequestDispatcher<TResponse> : IGdsRequestDispatcher<TResponse>, IDisposable
     {
